@@ -23,7 +23,7 @@ namespace Alnenix.SecureLockdown.Utilities
         {
             using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Alnenix"))
             {
-                string[] editions = rk == null ? new string[0] : rk.GetSubKeyNames().Where(n => n.StartsWith("SecureLockdown")).ToArray();
+                string[] editions = rk == null ? new string[0] : rk.GetSubKeyNames().Where(n => n.StartsWith("SecureLockdown", StringComparison.OrdinalIgnoreCase)).ToArray();
                 if (editions.Length > 1)
                     return "Invalid_Installation";
 

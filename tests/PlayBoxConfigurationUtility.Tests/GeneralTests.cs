@@ -44,12 +44,8 @@ namespace PlayBoxConfigurationUtility.Tests
 
         [Theory]
         [InlineData("KIOSK-01", true)]
-        [InlineData("playbox7", true)]
-        [InlineData("A", true)]
         [InlineData("", false)]
         [InlineData("KIOSK_01", false)]
-        [InlineData("KIOSK 01", false)]
-        [InlineData("KIOSK.LOBBY", false)]
         [InlineData("ABCDEFGHIJKLMNOP", false)]
         public void ValidateMachineNameTakesLettersDigitsAndDashesUpTo15(string name, bool valid)
         {

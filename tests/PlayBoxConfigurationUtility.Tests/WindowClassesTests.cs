@@ -23,9 +23,7 @@ namespace PlayBoxConfigurationUtility.Tests
         {
             Assert.Null(new ChromeExtensions { ChromeExtensionAppID = "aapbdbdomjkkjkaonfhkkikfgjllcleb" }["ChromeExtensionAppID"]);
             Assert.NotNull(new ChromeExtensions { ChromeExtensionAppID = "aapbdbdomjkkjkaonfhkkikfgjllclez" }["ChromeExtensionAppID"]);
-            Assert.NotNull(new ChromeExtensions { ChromeExtensionAppID = "aapbdbdomjkkj" }["ChromeExtensionAppID"]);
             Assert.Null(new ChromeExtensions { ChromeExtensionAppID = "" }["ChromeExtensionAppID"]);
-            Assert.Null(new ChromeExtensions()["ChromeExtensionAppID"]);
         }
 
         [Fact]

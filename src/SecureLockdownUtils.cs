@@ -14,8 +14,8 @@ namespace Alnenix.SecureLockdown.Utilities
     public static class SecureLockdownUtils
     {
         //the folder of the agent's and the intro clip's tasks; the launch tasks live in the root folder
-        internal const string TaskFolder = @"\Alnenix";
-        private const string AgentTaskPath = TaskFolder + @"\Alnenix_SL_AgentTask";
+        internal const string TaskFolder = "Alnenix";
+        private const string AgentTaskPath = @"\" + TaskFolder + @"\Alnenix_SL_AgentTask";
         private const string CommandVerbName = "SLCommandVerb";
 
         //the installed edition: the subkey of HKLM\SOFTWARE\Alnenix named SecureLockdown*

@@ -119,9 +119,10 @@ namespace Alnenix.SecureLockdown.Utilities
         {
             List<string> entries = GetChromeExtensionsListFromRegistry(true, true, true, true).Select(e => e.Extension + ";" + e.URL).ToList();
 
-            string startupAppID = General.GetRegVal<string>(chromeLockdownOpts(), "StartupAppID");
+            string opts = chromeLockdownOpts();
+            string startupAppID = General.GetRegVal<string>(opts, "StartupAppID");
             if (startupAppID != string.Empty)
-                entries.Add(startupAppID + ";" + General.GetRegVal<string>(chromeLockdownOpts(), "StartupAppUpdateURL"));
+                entries.Add(startupAppID + ";" + General.GetRegVal<string>(opts, "StartupAppUpdateURL"));
 
             setForcelist(entries.Distinct());
         }
@@ -164,10 +165,11 @@ namespace Alnenix.SecureLockdown.Utilities
         public static List<ChromeAppListInfo> GetChromeAppListInfo(bool extensions = false)
         {
             List<ChromeAppListInfo> list = new List<ChromeAppListInfo>();
-            if (!Directory.Exists(chromeUserData()))
+            string userData = chromeUserData();
+            if (!Directory.Exists(userData))
                 return list;
 
-            foreach (string profileDir in Directory.GetDirectories(chromeUserData()))
+            foreach (string profileDir in Directory.GetDirectories(userData))
             {
                 string profile = Path.GetFileName(profileDir);
                 if (profile != "Default" && !profile.StartsWith("Profile "))
@@ -215,8 +217,9 @@ namespace Alnenix.SecureLockdown.Utilities
         {
             try
             {
-                if (Directory.Exists(chromeUserData()))
-                    Directory.Delete(chromeUserData(), true);
+                string userData = chromeUserData();
+                if (Directory.Exists(userData))
+                    Directory.Delete(userData, true);
                 return true;
             }
             catch
@@ -249,10 +252,11 @@ namespace Alnenix.SecureLockdown.Utilities
             if (!General.GetRegVal<string>(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "EditionID", "HKLM").StartsWith("Core"))
                 return;
 
+            string opts = chromeLockdownOpts();
             RegistryKey rk = Registry.LocalMachine.CreateSubKey(ChromePolicies);
             foreach (Tuple<string, string, int> policy in homeEditionPolicies)
             {
-                if (mode == "enable" && General.GetRegVal<bool>(chromeLockdownOpts(), policy.Item1))
+                if (mode == "enable" && General.GetRegVal<bool>(opts, policy.Item1))
                     rk.SetValue(policy.Item2, policy.Item3, RegistryValueKind.DWord);
                 else if (mode == "disable")
                     rk.DeleteValue(policy.Item2, false);

@@ -1033,7 +1033,10 @@ namespace PlayBoxConfigurationUtility
         private void setPBPassword()
         {
             RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"Software\Alnenix\" + _AppName + "\\PlayBoxOpts");
-            rk.SetValue("Password", passBoxPassword.Password, RegistryValueKind.String);
+            string password = passBoxPassword.Password;
+            if (password != string.Empty && password != (string)rk.GetValue("Password")) //restoreSettings shows the saved hash; hash only a new password
+                password = General.HashPassword(password);
+            rk.SetValue("Password", password, RegistryValueKind.String);
             rk.Close();
         }
 

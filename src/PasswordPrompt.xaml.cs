@@ -16,7 +16,7 @@ namespace PlayBoxConfigurationUtility
 
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
-            DialogResult = passBoxPassword.Password == General.GetRegVal<string>(@"Software\Alnenix\" + MainWindow._AppName + "\\PlayBoxOpts", "Password");
+            DialogResult = General.VerifyPassword(passBoxPassword.Password, General.GetRegVal<string>(@"Software\Alnenix\" + MainWindow._AppName + "\\PlayBoxOpts", "Password"));
         }
     }
 }

@@ -42,6 +42,17 @@ namespace PlayBoxConfigurationUtility.Tests
             Assert.False(General.IsHKCURegkeyExist(ChromeOpts + @"\AllowedURLs"));
         }
 
+        [Fact]
+        public void SavedPasswordHidesThePasswordAndUnlocksOnlyWithIt()
+        {
+            string saved = General.HashPassword("open sesame");
+
+            Assert.DoesNotContain("open sesame", saved);
+            Assert.True(General.VerifyPassword("open sesame", saved));
+            Assert.False(General.VerifyPassword("open sesame!", saved));
+            Assert.False(General.VerifyPassword("open sesame", "open sesame"));
+        }
+
         [Theory]
         [InlineData("KIOSK-01", true)]
         [InlineData("", false)]

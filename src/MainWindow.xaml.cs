@@ -1362,7 +1362,7 @@ namespace PlayBoxConfigurationUtility
                 args = args + " --kiosk ";
 
             if (chkEnableSwitches.IsChecked == true)
-                args = args + txtSwitches.Text;
+                args = args + " " + txtSwitches.Text;
 
             rk.SetValue("MasterAppPath", exePath, RegistryValueKind.String);
             rk.SetValue("MasterAppArguments", args, RegistryValueKind.String);
@@ -1547,7 +1547,7 @@ namespace PlayBoxConfigurationUtility
             catch (Exception ex)
             {
                 MessageBox.Show("Fatal error. Cannot restore settings with error: " + ex.Message + " Must exit application.", "Alnenix PlayBox", MessageBoxButton.OK, MessageBoxImage.Error);
-                Forms.Application.Exit();
+                Environment.Exit(1);
             }
 
 
@@ -1952,7 +1952,7 @@ namespace PlayBoxConfigurationUtility
                 rkMach.SetValue("NoDownloads", 1, RegistryValueKind.DWord);
 
                 SecureLockdownUtils.SetSLCommandVerb("playbox_disable_lockdown_brief");
-                while (SecureLockdownUtils.GetSLCommandVerb() != string.Empty)
+                while (SecureLockdownUtils.GetSLCommandVerb() != string.Empty && General.isProcessRunning("AlnenixSecureLockdownV2.exe", true))
                     System.Threading.Thread.Sleep(1000);
             }
             rkUser.Close();
@@ -2624,9 +2624,8 @@ namespace PlayBoxConfigurationUtility
 
                 p.Start();
 
-                IntPtr chromeHandle = p.MainWindowHandle;
-
                 System.Threading.Thread.Sleep(1500);
+                IntPtr chromeHandle = p.MainWindowHandle;
                 BringWindowToTop(chromeHandle);
                 System.Threading.Thread.Sleep(200);
                 BringWindowToTop(chromeHandle);
@@ -3069,9 +3068,8 @@ namespace PlayBoxConfigurationUtility
 
                 p.Start();
 
-                IntPtr chromeHandle = p.MainWindowHandle;
-
                 System.Threading.Thread.Sleep(1500);
+                IntPtr chromeHandle = p.MainWindowHandle;
                 BringWindowToTop(chromeHandle);
                 System.Threading.Thread.Sleep(200);
                 BringWindowToTop(chromeHandle);

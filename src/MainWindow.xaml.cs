@@ -1034,7 +1034,7 @@ namespace PlayBoxConfigurationUtility
         {
             RegistryKey rk = Registry.CurrentUser.CreateSubKey(@"Software\Alnenix\" + _AppName + "\\PlayBoxOpts");
             string password = passBoxPassword.Password;
-            if (password != string.Empty && password != (string)rk.GetValue("Password")) //restoreSettings shows the saved hash; hash only a new password
+            if (password != string.Empty && (password != (string)rk.GetValue("Password") || !General.IsPasswordHash(password))) //restoreSettings shows the saved value; hash a new or plain text password
                 password = General.HashPassword(password);
             rk.SetValue("Password", password, RegistryValueKind.String);
             rk.Close();

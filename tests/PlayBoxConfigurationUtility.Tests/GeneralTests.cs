@@ -50,7 +50,8 @@ namespace PlayBoxConfigurationUtility.Tests
             Assert.DoesNotContain("open sesame", saved);
             Assert.True(General.VerifyPassword("open sesame", saved));
             Assert.False(General.VerifyPassword("open sesame!", saved));
-            Assert.False(General.VerifyPassword("open sesame", "open sesame"));
+            Assert.True(General.VerifyPassword("open sesame", "open sesame"));
+            Assert.False(General.VerifyPassword("open sesame", "open:sesame"));
         }
 
         [Theory]

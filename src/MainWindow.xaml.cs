@@ -13,8 +13,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
 using MouseKeyboardMonitor.HotKeys;
-using System.Collections.ObjectModel;
-using System.Linq;
 using System.Threading;
 using System.Management;
 using System.Windows.Media.Imaging;

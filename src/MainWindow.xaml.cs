@@ -1252,7 +1252,7 @@ namespace PlayBoxConfigurationUtility
                     //loop through datagrid to show items - originally loaded from the registry
                     for (int i = 0; i < extListCount; i++)
                     {
-                        ChromeExtensions extList = (ChromeExtensions)_chromeExtensions[i];
+                        ChromeExtensions extList = _chromeExtensions[i];
                         rk.SetValue((i + 1).ToString(), extList.ChromeExtensionName + ";" + extList.ChromeExtensionAppID.ToString() + ";" + extList.ChromeExtensionAppURL.ToString(), RegistryValueKind.String);
 
                         extCount += 1;
@@ -1264,7 +1264,7 @@ namespace PlayBoxConfigurationUtility
                 {
                     for (int i = 0; i < extListCount2; i++)
                     {
-                        ChromeFuncs.ChromeAppListInfo installedExtList = (ChromeFuncs.ChromeAppListInfo)_chromeExtensionsInstalled[i];
+                        ChromeFuncs.ChromeAppListInfo installedExtList = _chromeExtensionsInstalled[i];
 
                         if (_chromeExtensionsInstalled[i].Saved_app)
                         {
@@ -2795,7 +2795,7 @@ namespace PlayBoxConfigurationUtility
                 }
                 else
                 {
-                    if (General.GetWindowState((IntPtr)_chromeProcID) == 2)
+                    if (General.GetWindowState(_chromeProcID) == 2)
                         General.ShowWindow(p2.MainWindowHandle, 1);
                     
                     return;

@@ -2267,8 +2267,7 @@ namespace PlayBoxConfigurationUtility
 
         private void btnWiFi_Click(object sender, RoutedEventArgs e)
         {
-            string network_command = "ms-availablenetworks:";
-            System.Diagnostics.Process.Start(network_command);
+            System.Diagnostics.Process.Start("ms-availablenetworks:");
         }
 
         private void btnDateTime_Click(object sender, RoutedEventArgs e)
@@ -2283,8 +2282,7 @@ namespace PlayBoxConfigurationUtility
 
         private void btnDevicesPrinters_Click(object sender, RoutedEventArgs e)
         {
-            string systemDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "control.exe");
-            Process.Start(systemDirectory, "/name Microsoft.DevicesAndPrinters");
+            Process.Start(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "control.exe"), "/name Microsoft.DevicesAndPrinters");
             
         }
 
